@@ -6,7 +6,7 @@ namespace UnityEngine
     public record struct Vector3(float x, float y, float z)
     {
         public static Vector3 zero => new Vector3(0f, 0f, 0f);
-        public float magnitude => MathF.Sqrt(x * x + y * y + z * z);
+        internal float magnitude => MathF.Sqrt(x * x + y * y + z * z);
         public Vector3 normalized => magnitude > 1e-5f ? this * (1f / magnitude) : zero;
 
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
@@ -26,7 +26,7 @@ namespace UnityEngine
     {
         public float x, y, z, w;
 
-        public Quaternion(float x, float y, float z, float w)
+        Quaternion(float x, float y, float z, float w)
         {
             this.x = x;
             this.y = y;
@@ -65,7 +65,7 @@ namespace UnityEngine
         public const float Infinity = float.PositiveInfinity;
         // + 0f shows -0 as 0, as Unity's runtime prints it.
         public static float Ceil(float f) => MathF.Ceiling(f) + 0f;
-        public static float Floor(float f) => MathF.Floor(f);
+        internal static float Floor(float f) => MathF.Floor(f);
         public static float Round(float f) => MathF.Round(f);
     }
 

@@ -202,9 +202,9 @@ public class GameTests
         var placed = GameObject.Find("1(Clone)");
         Assert.Equal(new Vector3(5.5f, 2.5f, 0f), placed.transform.position);
         Assert.True(placed.transform.rotation == Quaternion.Euler(0f, 0f, 90f));
-        var path = new NavMeshPath();
-        NavMesh.CalculatePath(new Vector3(4.5f, 2.5f, 0f), new Vector3(6.5f, 2.5f, 0f), new NavMeshQueryFilter(), path);
-        Assert.Contains(new Vector3(5.5f, 1.5f, 0f), path.corners);
+        var route = Enemy(level, 4.5f, 2.5f).GetComponent<LineRenderer>();
+        Host.Frame();
+        Assert.Contains(new Vector3(5.5f, 1.5f, 0f), Enumerable.Range(0, route.positionCount).Select(route.GetPosition));
         level.Point(5, 1);
         Assert.Equal(Color.red, level.grid.duplicateObject.GetComponent<SpriteRenderer>().color);
         level.Click();
