@@ -26,7 +26,8 @@ public class EnemyAI : MonoBehaviour
     /// </summary>
     private void OnTriggerEnter2D(Collider2D other)
     {
-        if (other.tag == "target")
+        // 死亡动画中的敌人已结算过，不再计数
+        if (other.tag == "target" && GetComponent<Enemy>().currentHealth > 0)
         {
             // 固定碰到目标造成一点伤害
             GameManager.Instance.TakeDamage(1); // 依次减少1点血量

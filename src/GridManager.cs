@@ -133,6 +133,7 @@ public class GridManager : MonoBehaviour
     // 协程：更新导航网格并检查路径
     private IEnumerator UpdateNavMeshAndCheckPath()
     {
+        isCanBuild = false; // 检查完成前禁止建造
         var currentSurface = spawnNavMeshSurface;
         currentSurface.UpdateNavMesh(currentSurface.navMeshData); // 重新构建导航网格
         // UpdateNavMesh runs asynchronously, and waiting 20 frames gives it time to finish before
@@ -221,14 +222,14 @@ public static class WorldGrid
 {
     public static float gridSize = 1f; // 网格大小 
     /// <summary>
-    /// Rounds to the nearest whole unit and then adds 0.5. Example: x=2.3 gives 2.5, and x=2.6
-    /// gives 3.5.
+    /// Snaps to the centre of the cell that holds the point. Example: x=2.3 and x=2.6 both give
+    /// 2.5.
     /// </summary>
     public static Vector3 GetClosestPointOnGrid(this Vector3 vector)
     {
-        // 四舍五入到最近的网格顶点
-        float closestX = Mathf.Round(vector.x / gridSize) * gridSize + 0.5f;
-        float closestY = Mathf.Round(vector.y / gridSize) * gridSize + 0.5f;
+        // 向下取整到所在网格的顶点
+        float closestX = Mathf.Floor(vector.x / gridSize) * gridSize + 0.5f;
+        float closestY = Mathf.Floor(vector.y / gridSize) * gridSize + 0.5f;
 
         return new Vector3(closestX, closestY, vector.z);
     }

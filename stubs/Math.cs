@@ -64,8 +64,7 @@ namespace UnityEngine
         public const float Infinity = float.PositiveInfinity;
         // + 0f shows -0 as 0, as Unity's runtime prints it.
         public static float Ceil(float f) => MathF.Ceiling(f) + 0f;
-        internal static float Floor(float f) => MathF.Floor(f);
-        public static float Round(float f) => MathF.Round(f);
+        public static float Floor(float f) => MathF.Floor(f);
     }
 
     public record struct Color(float r, float g, float b, float a)

@@ -211,6 +211,10 @@ public class GameTests
         Assert.Equal(1, Count("1(Clone)"));
         level.Point(7, 1);
         Assert.Equal(Color.white, level.grid.duplicateObject.GetComponent<SpriteRenderer>().color);
+        // A click on the frame the cursor reaches a closing cell comes before that cell's check.
+        Input.mousePosition = new Vector3(5f, 1f, 0f);
+        level.Click();
+        Assert.Equal(1, Count("1(Clone)"));
         for (int i = 0; i < 3; i++)
         {
             Input.PressKey(KeyCode.R);
@@ -225,7 +229,14 @@ public class GameTests
         var level = Level.Build();
         level.game.preparationTime = 100f;
         level.game.PlayerHealth = 1;
+        var dying = Enemy(level, 10.2f, 1.5f, 1f);
+        EnemyManager.Instance.EnemySpawned(1);
         Host.Frame();
+        dying.TakeDamage(100f);
+        Run(0.6f);
+        Assert.True(dying == null);
+        Assert.Equal(1, level.game.PlayerHealth);
+        Assert.Equal(0, EnemyManager.Instance.EnemiesAlive);
         level.spawner.SetWave(new List<Wave> { new Wave("a", level.enemyPrefab, 1, 0f) });
         level.spawner.StartWave();
         var enemy = GameObject.Find("Enemy(Clone)");
