@@ -20,8 +20,8 @@ public class GridManager : MonoBehaviour
     [SerializeField] private LayerMask towerBaseLayer; // 添加Layer引用
     [SerializeField] private LayerMask towerLayer;
     private NavMeshPath path;
-    private UnityEngine.Vector3 worldPosition;
-    public UnityEngine.Vector3 lastCheckedPosition = Vector3.zero; // 上一次检查的位置
+    private Vector3 worldPosition;
+    public Vector3 lastCheckedPosition = Vector3.zero; // 上一次检查的位置
     public bool isCanBuild;
     public NavMeshSurface monsterNavMeshSurface;//怪物
     public NavMeshSurface spawnNavMeshSurface;//放塔时的适应范围变化
@@ -44,7 +44,7 @@ public class GridManager : MonoBehaviour
             if (worldPosition != lastCheckedPosition)
             {
                 lastCheckedPosition = worldPosition; // 更新上次检查的位置 
-                dispreobs();
+                DisplayPreviewObject();
             }
         }
         if (Input.GetKeyDown(KeyCode.R))
@@ -100,9 +100,9 @@ public class GridManager : MonoBehaviour
     {
         // The preview copy sits in the cell as well, so counting 2 means a real tower is already
         // there besides it.
-        Collider2D[] temporarytower = Physics2D.OverlapCircleAll(position, 0.1f, towerLayer);
+        Collider2D[] towersInCell = Physics2D.OverlapCircleAll(position, 0.1f, towerLayer);
 
-        if (temporarytower.Length >= 2)
+        if (towersInCell.Length >= 2)
         {
             return true;
         }
@@ -111,7 +111,7 @@ public class GridManager : MonoBehaviour
             return false;
         }
     }
-    private void dispreobs()
+    private void DisplayPreviewObject()
     {
         // 如果是第一次生成或者点击位置不同，才生成新的物体
         if (duplicateObject == null)
@@ -134,8 +134,7 @@ public class GridManager : MonoBehaviour
     private IEnumerator UpdateNavMeshAndCheckPath()
     {
         isCanBuild = false; // 检查完成前禁止建造
-        var currentSurface = spawnNavMeshSurface;
-        currentSurface.UpdateNavMesh(currentSurface.navMeshData); // 重新构建导航网格
+        spawnNavMeshSurface.UpdateNavMesh(spawnNavMeshSurface.navMeshData); // 重新构建导航网格
         // UpdateNavMesh runs asynchronously, and waiting 20 frames gives it time to finish before
         // paths are queried.
         for (int i = 0; i < 20; i++) //必须等待不然导致path获取数据之前就开始了
