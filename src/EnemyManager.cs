@@ -28,9 +28,9 @@ public class EnemyManager : MonoBehaviour
     /// Called once per Spawner with the total of all its waves, before any enemy exists, so the
     /// count is ahead of the enemies actually in the scene.
     /// </summary>
-    public void EnemySpawned(int a) // 生成敌人时调用
+    public void EnemySpawned(int count) // 生成敌人时调用
     {
-        EnemiesAlive += a;
+        EnemiesAlive += count;
     }
 
     public void EnemyDied()

@@ -29,7 +29,7 @@ public class ObstacleSelectionUI : MonoBehaviour
             string name = obstacle[index];
             SetButtonImage(obstacleButtons[index], GameManager.Instance.GetTowerImageByName(name));
 
-            obstacleButtons[i].onClick.AddListener(() => OnTowerButtonClicked(index));
+            obstacleButtons[i].onClick.AddListener(() => OnObstacleButtonClicked(index));
         }
     }
 
@@ -48,9 +48,9 @@ public class ObstacleSelectionUI : MonoBehaviour
     }
 
 
-    void OnTowerButtonClicked(int Index)
+    void OnObstacleButtonClicked(int index)
     {
-        string name = obstacle[Index];
+        string name = obstacle[index];
         gridManager.UpdatePrefabs(name);
     }
 }

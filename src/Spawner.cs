@@ -47,20 +47,20 @@ public class Spawner : MonoBehaviour
     public void StartWave()
     {
         currentWaveIndex = 0;
-        int a = 0;
+        int totalEnemies = 0;
         for (int i = 0; i < waves.Count; i++) 
         {
-            a += waves[i].enemyCount;
+            totalEnemies += waves[i].enemyCount;
         }
-        EnemyManager.Instance.EnemySpawned(a);
+        EnemyManager.Instance.EnemySpawned(totalEnemies);
         // 开始新的回合
         StartCoroutine(StartSpawningWaves());
 
     }
 
-    public void SetWave(List<Wave> wave)
+    public void SetWave(List<Wave> newWaves)
     {
-        waves = wave;
+        waves = newWaves;
     }
     
 
@@ -74,7 +74,7 @@ public class Spawner : MonoBehaviour
         Debug.Log("1");
         while (currentWaveIndex < waves.Count)
         {
-            Debug.Log($"2");
+            Debug.Log("2");
             // 确保上一个协程结束后再继续
             if (!isSpawning) 
             {

@@ -24,12 +24,12 @@ public class TowerSelectionUI : MonoBehaviour
         }
     }
 
-    void SetButtonImage(Button button, Sprite texture)
+    void SetButtonImage(Button button, Sprite sprite)
     {
-        if (texture != null)
+        if (sprite != null)
         {
             // 设置按钮的纹理
-            button.GetComponent<Image>().sprite = texture;
+            button.GetComponent<Image>().sprite = sprite;
         }
         else
         {
