@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using System.Security.Cryptography;
 using TMPro;
 using UnityEngine;
 
@@ -71,7 +70,7 @@ public class GameManager : MonoBehaviour
     {
         // Ceil shows 0.2 seconds left as 1, so the counter reads 0 only once time is up.
         timerText.text = "倒计时: " + Mathf.Ceil(currentTime);
-        bloodText.text = "血量: " + Mathf.Ceil(PlayerHealth) + "\n" + "金钱: " + Mathf.Ceil(PlayerGold);
+        bloodText.text = "血量: " + PlayerHealth + "\n" + "金钱: " + PlayerGold;
     }
     private void StartGame() // 初始化游戏(包括回合数)
     {
